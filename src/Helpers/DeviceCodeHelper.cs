@@ -1,4 +1,3 @@
-using static ValdeTra.Helpers.AdbHelpers;
 
 namespace ValdeTra.Helpers
 {
