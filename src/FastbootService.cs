@@ -178,9 +178,8 @@ namespace ValdeTra
             var deviceIds = cmd.Replace("List of devices attached\r\n", string.Empty).Split(new[] { "\n", "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
             foreach (var instance in deviceIds)
             {
-                // This removes "\t fastboot", with a space after the tab. The Replace on line 162
-                // then strips the remaining "fastboot" text, so length checks still see the tab.
-                var fDevice = instance.Replace("\t fastboot", "").Replace("\toffline", "");
+                // Lines look like "serial\tfastboot"; removing the status leaves the bare serial.
+                var fDevice = instance.Replace("\tfastboot", "").Replace("\toffline", "");
                 if (fDevice.Contains("emulator"))
                     continue;
                 devices.Add(new DeviceInfo { DeviceId = fDevice, Status = "fastboot" });

@@ -521,8 +521,8 @@ namespace ValdeTra
 
 		/// <summary>
 		/// Each device gets its own task, and the installer is chosen by device id.
-		/// installFullThreadCount is raised here. The finish watcher in btnInstall_Click waits on
-		/// this counter.
+		/// installFullThreadCount is raised here and lowered when the installer returns. The finish
+		/// watcher in btnInstall_Click waits on this counter.
 		/// </summary>
 		private void StartInstall(string deviceId, DeviceCode deviceCode)
 		{
@@ -544,6 +544,7 @@ namespace ValdeTra
                                 this.twrpPath,
                                 this.cbFormatData.Checked
                             );
+                            this.installFullThreadCount--;
                         }
                     )).ConfigureAwait(false);
 		}

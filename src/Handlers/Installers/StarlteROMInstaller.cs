@@ -83,7 +83,7 @@ namespace ValdeTra.Handlers.Installers
                 Console.WriteLine("Installing GApps for: {0}", deviceId);
                 // Installs GApps from the folder filled by CopyRequireFiles. This only works after
                 // the ROM step has copied them, because gappsPath is not copied here.
-                ADBService.InstallGAppsFrom(deviceId, "/storage/files_require");
+                ADBService.InstallGAppsFrom(deviceId, "/sdcard/files_require");
                 progress.Invoke(deviceId, "Install GApps finished!");
                 Thread.Sleep(300);
             }
