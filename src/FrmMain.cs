@@ -544,6 +544,24 @@ namespace ValdeTra
                                 this.twrpPath,
                                 this.cbFormatData.Checked
                             );
+                            // The phone is up in Android again once its installer returns.
+                            if (this.checkBoxRememberPC.Checked)
+                            {
+                                this.UpdateProgress(deviceId, "Remembering this PC...", default(Color));
+                                ADBService.RebootRecovery(deviceId, true);
+                                ADBService.TWRPSettings(deviceId, this.lockThreadTWRPSettings);
+                                ADBService.Reboot(deviceId);
+                                ADBService.WaitForDevice(deviceId);
+                                this.UpdateProgress(deviceId, "Remember this PC finished!", default(Color));
+                            }
+                            if (this.checkBoxMakeSettings.Checked)
+                            {
+                                this.UpdateProgress(deviceId, "Making settings...", default(Color));
+                                ADBService.StartUpSettings(deviceId);
+                                ADBService.connectWifiSSID(this.textBoxSSID.Text, this.textBoxSSIDPassword.Text, deviceId, this.lockThreadWifiConnect);
+                                ADBService.turnOffSuggestKeyboardContact(deviceId, this.lockThreadTurnOnOffSuggest);
+                                this.UpdateProgress(deviceId, "Make settings finished!", default(Color));
+                            }
                             this.installFullThreadCount--;
                         }
                     )).ConfigureAwait(false);
