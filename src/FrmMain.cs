@@ -229,16 +229,15 @@ namespace ValdeTra
                 ).ContinueWith(
                     result => {
                         string packageValue = result.Result;
-                        // An empty package name ends the chain with an empty version string. The
-                        // version cell is then set to "".
+                        // This continuation runs on a pool thread, so it writes the grid through
+                        // UpdateCellContent. An empty package name ends the chain with an empty version
+                        // string. The version cell is then set to "".
                         if (String.IsNullOrEmpty(packageValue)) {
-                            this.dgvDevices.Rows[currentRowIndex - 2].Cells["cl_Package"].Value = "Not found";
-                            this.dgvDevices.Rows[currentRowIndex - 2].Cells["cl_Package"].Style.ForeColor = Color.Red;
+                            this.UpdateCellContent("cl_Package", device.DeviceId, "Not found", Color.Red);
                             return string.Empty;
                         }
                         string versionValue = ADBService.getPackageVersionName(packageValue, device.DeviceId);
-                        this.dgvDevices.Rows[currentRowIndex - 2].Cells["cl_Package"].Style.ForeColor = Color.Green;
-                        this.dgvDevices.Rows[currentRowIndex - 2].Cells["cl_Package"].Value = packageValue;
+                        this.UpdateCellContent("cl_Package", device.DeviceId, packageValue, Color.Green);
                         return versionValue;
                     } 
                 ).ContinueWith(
