@@ -277,7 +277,7 @@ namespace ValdeTra
 
         public static void CopyKernelFile(string deviceId, string kernelPath)
         {
-            Console.WriteLine(runCMD($"push {kernelPath} /sdcard/kernel.img", deviceId));
+            Console.WriteLine(runCMD($"push \"{kernelPath}\" /sdcard/kernel.img", deviceId));
             Thread.Sleep(1000);
         }
         /// <summary>
@@ -289,9 +289,9 @@ namespace ValdeTra
         public static bool CopyApkFiles(string deviceId, string folderPath)
         {
             // The old apps folder is removed first so files that are no longer shipped do not
-            // linger; folderPath is not used and "apps/" is always pushed.
+            // linger.
             DeleteApkFiles(deviceId);
-            string commandLine = $"push apps/ //data/local/tmp/apps";
+            string commandLine = $"push \"{folderPath}\" //data/local/tmp/apps";
             // root and remount must precede the push into /data/local/tmp/apps.
             var shell = runCMD($"root", deviceId);
             shell = runCMD($"remount", deviceId);
@@ -360,11 +360,7 @@ namespace ValdeTra
             return true;
         }
 
-        /// <summary>
-        /// The default path ends in "files_required", unlike the "files_require" used by the other
-        /// From methods.
-        /// </summary>
-        public static bool InstallTWRPFrom(string deviceId, string sourcePath = "/storage/files_required")
+        public static bool InstallTWRPFrom(string deviceId, string sourcePath = "/storage/files_require")
         {
             runCMD($"shell twrp install /{sourcePath}/TWRP.zip", deviceId);
             Thread.Sleep(5000);
@@ -424,7 +420,7 @@ namespace ValdeTra
 
         public static bool InstallApkFromPath(string deviceId, string apkPath)
         {
-            runCMD($"install {apkPath}", deviceId);
+            runCMD($"install \"{apkPath}\"", deviceId);
             return true;
         }
 

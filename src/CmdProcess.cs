@@ -28,12 +28,12 @@ namespace ValdeTra
                 var consoleStringBuilder = new StringBuilder();
                 try
                 {
-                    while (!process.HasExited) // fix with hungs
+                    do // fix with hungs
                     {
                         // ReadToEnd returns once output closes, so the loop normally runs once;
                         // reading before WaitForExit avoids a deadlock when the pipe buffer fills.
                         consoleStringBuilder.Append(process.StandardOutput.ReadToEnd());
-                    }
+                    } while (!process.HasExited);
 
                     process.WaitForExit();
                 }
@@ -47,25 +47,25 @@ namespace ValdeTra
         }
 
         /// <summary>
-        /// UseShellExecute is true, so output is not redirected and reading StandardOutput throws;
-        /// the catch prints it and an empty string is returned.
+        /// Runs cmd.exe in a window of its own and returns its standard output.
         /// </summary>
         public static string ExecuteCommandWithPowerShell(string argument)
         {
             using (var process = new Process())
             {
                 process.StartInfo.FileName = "cmd.exe";
-                process.StartInfo.UseShellExecute = true;
+                process.StartInfo.UseShellExecute = false;
+                process.StartInfo.RedirectStandardOutput = true;
                 process.StartInfo.Arguments = argument;
                 process.Start();
 
                 var consoleStringBuilder = new StringBuilder();
                 try
                 {
-                    while (!process.HasExited) // fix with hungs
+                    do // fix with hungs
                     {
                         consoleStringBuilder.Append(process.StandardOutput.ReadToEnd());
-                    }
+                    } while (!process.HasExited);
 
                     process.WaitForExit();
                 }
@@ -122,10 +122,10 @@ namespace ValdeTra
             var consoleStringBuilder = new StringBuilder();
             try
             {
-                while (!process.HasExited) // fix with hungs
+                do // fix with hungs
                 {
                     consoleStringBuilder.Append(process.StandardOutput.ReadToEnd());
-                }
+                } while (!process.HasExited);
               
             }
             catch (Exception)

@@ -237,9 +237,8 @@ namespace ValdeTra
         /// <returns></returns>
         public static bool OpenRecovery(string deviceId, DeviceCode deviceCode, string twrpPath ="", Consts.UpdateProgressOnUI progress = null)
         {
-            // Default images are chosen only when twrpPath is null. The default "" is kept, fails
-            // the existence check and returns false.
-            if (twrpPath == null)
+            // Default images are chosen when no TWRP path is given.
+            if (string.IsNullOrEmpty(twrpPath))
             {
                 if(deviceCode == DeviceCode.TISSOT)
                 {
@@ -250,21 +249,19 @@ namespace ValdeTra
                     twrpPath = "recovery_sargo.img";
                 }
             }
-            // progress is called without a null check on every path through this method, so
-            // callers must pass a callback.
             if(!System.IO.File.Exists(twrpPath))
             {
-                progress(deviceId, "Not found file " + twrpPath, Color.Empty);
+                progress?.Invoke(deviceId, "Not found file " + twrpPath, Color.Empty);
                 return false;
             } else
             {
-                progress(deviceId, "Found file " + twrpPath, Color.Empty);
+                progress?.Invoke(deviceId, "Found file " + twrpPath, Color.Empty);
             }
             // With the pauses here and the 3-second wait inside runCMD, the boot command starts at
             // least 7 seconds after the file is found.
             System.Threading.Thread.Sleep(2000);
 
-            progress(deviceId, "Begin booting "+twrpPath+"...", Color.Empty);
+            progress?.Invoke(deviceId, "Begin booting "+twrpPath+"...", Color.Empty);
             System.Threading.Thread.Sleep(2000);
             // Returns true once the command has been issued; the fastboot output is not checked.
             runCMD($"boot \"" + twrpPath + "\"", deviceId, isUsePowerShellExecuter: false, progress: progress);
@@ -275,11 +272,10 @@ namespace ValdeTra
         {
             var recoveryFile = "recovery.img";
             // Resolves against Environment.CurrentDirectory, so the working directory must be the
-            // application folder. The path is passed unquoted, so it breaks if the folder contains
-            // spaces.
+            // application folder.
             var filePath = System.IO.Path.Combine(Environment.CurrentDirectory, "Resources", "Twrp");
             filePath = System.IO.Path.Combine(filePath, "Sargo", recoveryFile);
-            runCMD($"boot {filePath}", deviceId);
+            runCMD($"boot \"{filePath}\"", deviceId);
             return true;
         }
 

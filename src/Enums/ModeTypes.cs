@@ -1,8 +1,5 @@
 namespace ValdeTra.Enums
 {
-    /// <summary>
-    /// Sideload is matched by its name against adb status strings, so renaming it breaks detection.
-    /// </summary>
     public enum ModeTypes
     {
         Device,

@@ -190,8 +190,7 @@ namespace ValdeTra.Handlers
 
         public static bool SideloadImage(string deviceId, string imagePath)
         {
-            // Checks whether any connected device is in sideload, not only deviceId.
-            var isInSideload = ADBService.GetConnectedDevices().Any(d => d.Status == ModeTypes.Sideload.ToString());
+            var isInSideload = ADBService.IsSideLoadMode(deviceId);
             if (isInSideload)
             {
                 ADBService.SideloadImage(deviceId, imagePath);

@@ -140,7 +140,7 @@ namespace ValdeTra.Helpers
         /// radio, reboot, apply the firmware archive, then wait for Android to come up. The order
         /// matters because each write after the first runs under the bootloader written just before
         /// it. A missing file throws inside the check, so the device is never rebooted in that
-        /// case. Only CustomException is turned into a failed result.
+        /// case. Any exception is turned into a failed result.
         /// </summary>
         private static Task FlashSargoStockFirmware(string deviceId, UpdateProgressOnUI progress)
         {
@@ -231,7 +231,7 @@ namespace ValdeTra.Helpers
                     LocalFileHelper.WriteToFile(_pathLocaLogFileFlashStock, $"Device opened! Flash successfully", FileMode.Append, true);
                     return output;
                 }
-                catch (CustomException ex)
+                catch (Exception ex)
                 {
                     output.IsSuccess = false;
                     output.Message = ex.Message;
@@ -537,7 +537,7 @@ namespace ValdeTra.Helpers
                     return output;
 
                 }
-                catch (CustomException ex)
+                catch (Exception ex)
                 {
                     output.IsSuccess = false;
                     output.Message = ex.Message;

@@ -162,13 +162,16 @@ namespace ValdeTra.Tests
                 window.Check("checkBoxMakeSettings", false);
                 window.Set("romPath", Files.Zip(Files.Temp("rom.zip"), "system/system/build.prop", "ro.lineage.DateTime=20241212\n"));
                 window.Set("twrpPath", Files.Temp("twrp.img", "TWRP"));
+                window.Check("checkBoxInstallKernel", true);
+                window.Set("kernelPath", Files.Temp("kernel.img", "\0\0Linux version 4.9.999-test (gcc) #1 SMP\0"));
                 window.Load();
                 window.ClickRow(xiaomi);
 
                 window.Click("btnInstall");
 
                 UiThread.WaitFor(() => window.Enabled("btnLoad") && window.Enabled("btnInstall"), 180, () => window.Cell(xiaomi, "cl_Progress"));
-                Assert.Matches("^Install ROM, +finished$", window.Cell(xiaomi, "cl_Progress"));
+                Assert.Matches("^Install ROM, +and Kernel finished$", window.Cell(xiaomi, "cl_Progress"));
+                Assert.Equal("4.9.999-test", window.Cell(xiaomi, "cl_KernelVersion").Trim());
                 Assert.Contains("fastboot boot", phones.Log(xiaomi));
                 Assert.Contains("adb shell twrp install //sdcard/files_require/SydaRio_ROM.zip", phones.Log(xiaomi));
                 Assert.Contains("ro.lineage.DateTime=20241212", phones.Read(xiaomi, "props"));
@@ -234,7 +237,7 @@ namespace ValdeTra.Tests
             {
                 var xiaomi = phones.Add(Xiaomi, "device");
                 var window = new Window();
-                window.Set("kernelPath", Files.Temp("kernel.img", "\0\0Linux version 4.9.999-test (gcc) #1 SMP\0"));
+                window.Set("kernelPath", Files.Temp("my kernel.img", "\0\0Linux version 4.9.999-test (gcc) #1 SMP\0"));
                 window.Load();
                 window.ClickRow(xiaomi);
 

@@ -70,13 +70,34 @@ namespace ValdeTra.Tests
 
                     window.Click("btnFlashStockROM");
 
-                    window.WaitProgress(xiaomi, "Not found userdata.img flash file, please checking this before flash!", 30);
+                    window.WaitProgress(xiaomi, "Not found userdata.img flash file", 30);
                     Assert.Equal("", phones.Log(xiaomi));
                 }
             }
             finally
             {
                 Directory.Delete(Path.Combine(Environment.CurrentDirectory, "Resources"), true);
+            }
+        }
+
+        [Fact]
+        public void InstallGappsAloneOnASamsungCopiesItFirst()
+        {
+            using (var phones = new Phones())
+            {
+                var samsung = phones.Add(16, "device");
+                var window = new Window();
+                window.Check("checkBoxInstallROM", false);
+                window.Check("checkBoxRememberPC", false);
+                window.Check("checkBoxMakeSettings", false);
+                window.Set("gappsPath", Files.Zip(Files.Temp("gapps.zip"), "system/system/etc/permissions/gapps.xml", "<permissions/>"));
+                window.Load();
+                window.ClickRow(samsung);
+
+                window.Click("btnInstall");
+
+                window.WaitProgress(samsung, "Install , GApps  finished", 120);
+                Assert.True(File.Exists(phones.Fs(samsung, "system/system/etc/permissions/gapps.xml")));
             }
         }
 

@@ -139,6 +139,7 @@ namespace ValdeTra.Handlers.Installers
                 while (stopwatch.Elapsed.TotalSeconds < 10 && retry-- > 0)
                 {
                     progress.Invoke(deviceId, "Install GApps too fast, try again...");
+                    stopwatch.Restart();
                     ADBService.InstallGApps(deviceId);
                 }
 

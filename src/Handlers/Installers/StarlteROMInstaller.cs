@@ -81,8 +81,8 @@ namespace ValdeTra.Handlers.Installers
             {
                 progress.Invoke(deviceId, "Installing GApps...");
                 Console.WriteLine("Installing GApps for: {0}", deviceId);
-                // Installs GApps from the folder filled by CopyRequireFiles. This only works after
-                // the ROM step has copied them, because gappsPath is not copied here.
+                // Copied here too, as the ROM step that also copies it may not have run.
+                ADBService.CopyGappsFile(deviceId, gappsPath);
                 ADBService.InstallGAppsFrom(deviceId, "/sdcard/files_require");
                 progress.Invoke(deviceId, "Install GApps finished!");
                 Thread.Sleep(300);

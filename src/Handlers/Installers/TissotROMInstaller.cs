@@ -123,11 +123,11 @@ namespace ValdeTra.Handlers.Installers
                 Stopwatch stopwatch = new Stopwatch();
                 stopwatch.Start();
                 ADBService.InstallGApps(deviceId);
-                // The stopwatch is not restarted, so the retries share one 10 s window from the
-                // first attempt, up to three extra runs.
+                // Up to three extra runs, each timed by itself against the 10 s window.
                 while (stopwatch.Elapsed.TotalSeconds < 10 && retry-- > 0)
                 {
                     progress.Invoke(deviceId, "Install GApps too fast, try again...");
+                    stopwatch.Restart();
                     ADBService.InstallGApps(deviceId);
                 }
 
@@ -142,6 +142,32 @@ namespace ValdeTra.Handlers.Installers
                 ADBService.WaitForDevice(deviceId);
                 Thread.Sleep(5000);
 
+            }
+
+            if (isInstallKernel)
+            {
+                progress.Invoke(deviceId, "Start to Install Kernel...");
+                // The phone is still in the bootloader when neither ROM nor GApps ran.
+                if (FastbootService.IsFastboot(deviceId))
+                {
+                    FastbootService.OpenRecovery(deviceId, deviceCode, twrpPath, progress);
+                }
+                else
+                {
+                    ADBService.RebootRecovery(deviceId, false);
+                }
+                ADBService.WaitForRecovery(deviceId);
+
+                progress.Invoke(deviceId, "Copying kernel file...");
+                ADBService.CopyKernelFile(deviceId, kernelPath);
+                progress.Invoke(deviceId, "Installing kernel...");
+                ADBService.InstallKernel(deviceId);
+
+                progress.Invoke(deviceId, "Rebooting device ...");
+                ADBService.Reboot(deviceId);
+                ADBService.WaitForDevice(deviceId);
+                updateCell("cl_kernelVersion", deviceId, ADBService.getKernelVersion(deviceId));
+                progress.Invoke(deviceId, "Kernel completed!");
             }
 
             //Install webview
