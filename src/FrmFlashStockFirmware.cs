@@ -83,16 +83,18 @@ namespace ValdeTra
                 p.Start();
                 Thread.Sleep(2000);
                 p.WaitForExit();
+                var exitCode = p.ExitCode;
+                if (exitCode != 0)
+                {
+                    MessageBox.Show("Install failed");
+                }
             }
             catch (Exception)
             {
-                Console.WriteLine("Install failed");
+                MessageBox.Show("Install failed");
             }
             finally
             {
-                // If Start threw, the process has no exit code to read, so reading ExitCode in the
-                // finally block throws as well.
-                var exitCode = p.ExitCode;
                 p.Dispose();
             }
         }

@@ -159,8 +159,8 @@ namespace ValdeTra
 		{
 			this.device_list = ADBService.GetConnectedDevices();
 			this.fastboot_list = FastbootService.GetFastbootDevices();
-			// If no devices are found, the grid is not cleared. Only the switch and APK buttons
-			// are disabled.
+			// If no devices are found, the grid is cleared and the switch and APK buttons are
+			// disabled.
 			bool flag = this.device_list.Count > 0 || this.fastboot_list.Count > 0;
 			if (flag)
 			{
@@ -168,6 +168,7 @@ namespace ValdeTra
 			}
 			else
 			{
+				this.dgvDevices.Rows.Clear();
 				this.btnFastbootAll.Enabled = false;
                 this.btnRecoveryAll.Enabled = false;
                 this.btnInstallAPK.Enabled = false;
@@ -352,7 +353,7 @@ namespace ValdeTra
 		private void StartInstallKernel(string deviceId) {
 			new Thread(delegate ()
 				{
-					installFullThreadCount++;
+					Interlocked.Increment(ref installFullThreadCount);
 
 					this.UpdateProgress(deviceId, "Opening Recovery...", default(Color));
 					ADBService.RebootRecovery(deviceId, true);
@@ -384,7 +385,7 @@ namespace ValdeTra
 
 					this.UpdateProgress(deviceId, "Kernel completed!", default(Color));
 
-					installFullThreadCount--;
+					Interlocked.Decrement(ref installFullThreadCount);
 				})
 			{
 				IsBackground = true
@@ -529,7 +530,7 @@ namespace ValdeTra
 			Task.Run(new Action(
                         delegate ()
                         {
-                            this.installFullThreadCount++;
+                            Interlocked.Increment(ref this.installFullThreadCount);
                             ROMInstallerFactory.GetRomInstallerByDeviceId(deviceId).StartInstall(
                                 deviceId,
                                 this.UpdateProgress,
@@ -561,7 +562,7 @@ namespace ValdeTra
                                 ADBService.turnOffSuggestKeyboardContact(deviceId, this.lockThreadTurnOnOffSuggest);
                                 this.UpdateProgress(deviceId, "Make settings finished!", default(Color));
                             }
-                            this.installFullThreadCount--;
+                            Interlocked.Decrement(ref this.installFullThreadCount);
                         }
                     )).ConfigureAwait(false);
 		}
@@ -788,7 +789,7 @@ namespace ValdeTra
 		{
 			new Thread(delegate ()
 				{
-                    installApkThreadCount++;
+                    Interlocked.Increment(ref installApkThreadCount);
 
 					this.UpdateProgress(deviceId, "Copying apk files...", default(Color));
 					ADBService.CopyApkFiles(deviceId, Path.Combine(Application.StartupPath, "apps"));
@@ -807,7 +808,7 @@ namespace ValdeTra
 
 					this.UpdateProgress(deviceId, "Install apk files finished!", default(Color));
 					Thread.Sleep(300);
-                    installApkThreadCount--;
+                    Interlocked.Decrement(ref installApkThreadCount);
                 })
 			{
 				IsBackground = true
@@ -1153,7 +1154,7 @@ namespace ValdeTra
                     case DeviceCode.TISSOT:
                         this.btnFastbootAll.Enabled = (this.buttonManualInstallWebview.Enabled = this.device_list.Any((DeviceInfo d) => d.Selected));
                         this.btnInstall.Enabled = this.fastboot_list.Any((DeviceInfo d) => d.Selected);
-                        this.btnInstallAPK.Enabled = this.fastboot_list.Any((DeviceInfo d) => d.Selected);
+                        this.btnInstallAPK.Enabled = this.device_list.Any((DeviceInfo d) => d.Selected);
                         return;
                     default:
                         break;
@@ -1188,10 +1189,10 @@ namespace ValdeTra
 							new Thread(delegate ()
 								{
 									device.InProgress = true;
-                                    this.installWebviewThreadCount++;
+                                    Interlocked.Increment(ref this.installWebviewThreadCount);
 									this.InstallWebviewSingle(device.DeviceId);
 									device.InProgress = false;
-                                    this.installWebviewThreadCount--;
+                                    Interlocked.Decrement(ref this.installWebviewThreadCount);
 									Thread.Sleep(100);
                                 })
 							{
@@ -1360,7 +1361,7 @@ namespace ValdeTra
                 case DeviceNameEnums.Tissot:
                     defaultRomPath = Path.Combine(defaultRomPath, DeviceNameEnums.Tissot.ToString(), "lineage-18.1-20220531-nightly-tissot-signed.zip");
                     defaultGappsPath = Path.Combine(defaultGappsPath, DeviceNameEnums.Tissot.ToString(), "MindTheGapps-11.0.0-arm64-20220217_100228.zip");
-                    defaultTwrpPath = Path.Combine(contextPath, DeviceNameEnums.Tissot.ToString(), "twrp-installer-3.7.0_9-0-tissot.zip");
+                    defaultTwrpPath = Path.Combine(defaultTwrpPath, DeviceNameEnums.Tissot.ToString(), "twrp-installer-3.7.0_9-0-tissot.zip");
                     Task.Run(delegate
                     {
                         CopyFileToDir(defaultRomPath, desFolder);
@@ -1369,9 +1370,9 @@ namespace ValdeTra
                     });
                     break;
                 case DeviceNameEnums.Starlte:
-                    defaultRomPath = Path.Combine(defaultRomPath, DeviceNameEnums.Tissot.ToString(), "lineage-18.1-20210223-UNOFFICIAL-starlte.zip");
-                    defaultGappsPath = Path.Combine(defaultGappsPath, DeviceNameEnums.Tissot.ToString(), "open_gapps-arm64-11.0-pico-20220211.zip");
-                    defaultTwrpPath = Path.Combine(contextPath, DeviceNameEnums.Tissot.ToString(), "twrp-3.7.0_9-0-starlte.img.tar");
+                    defaultRomPath = Path.Combine(defaultRomPath, DeviceNameEnums.Starlte.ToString(), "lineage-18.1-20210223-UNOFFICIAL-starlte.zip");
+                    defaultGappsPath = Path.Combine(defaultGappsPath, DeviceNameEnums.Starlte.ToString(), "open_gapps-arm64-11.0-pico-20220211.zip");
+                    defaultTwrpPath = Path.Combine(defaultTwrpPath, DeviceNameEnums.Starlte.ToString(), "twrp-3.7.0_9-0-starlte.img.tar");
                     Task.Run(delegate
                     {
                         CopyFileToDir(defaultRomPath, desFolder);
@@ -1434,7 +1435,7 @@ namespace ValdeTra
         /// the form does not affect an install that is already running.
         /// </summary>
         private void InstallWebviewSingle(string deviceId) {
-            string packageName = this.textBoxWebviewPackage.Text.Trim();
+            string packageName = ((string)this.Invoke(new Func<string>(() => this.textBoxWebviewPackage.Text))).Trim();
 
             string curPublicKeyPath = publicKeyPath;
             string curPrivateKeyPath = privateKeyPath;

@@ -47,6 +47,9 @@ namespace ValdeTra.Tests
 
         public static void Run(Action action) => marshal.Value.Invoke(action);
 
+        /// <summary>Queues the action and returns at once, as for a click that opens a modal box.</summary>
+        public static void Post(Action action) => marshal.Value.BeginInvoke(action);
+
         public static void WaitFor(Func<bool> condition, int seconds, Func<string> seen)
         {
             var watch = Stopwatch.StartNew();

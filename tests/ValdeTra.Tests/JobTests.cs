@@ -75,6 +75,11 @@ namespace ValdeTra.Tests
                 Assert.Equal("com.google.android.webview", window.Cell(android, "cl_Package"));
                 Assert.Equal("119.0.6045", window.Cell(android, "cl_Version"));
                 Assert.Equal("4.9.337-perf", window.Cell(android, "cl_KernelVersion").Trim());
+
+                Directory.Delete(Path.Combine(phones.Dir, android), true);
+                Directory.Delete(Path.Combine(phones.Dir, fastboot), true);
+                window.Load();
+                Assert.Null(window.Cell(android, "cl_Id"));
             }
         }
 

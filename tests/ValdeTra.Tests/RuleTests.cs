@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using ValdeTra.Handlers;
 using ValdeTra.Handlers.Installers;
 using Xunit;
@@ -98,6 +99,35 @@ namespace ValdeTra.Tests
 
                 window.WaitProgress(samsung, "Install , GApps  finished", 120);
                 Assert.True(File.Exists(phones.Fs(samsung, "system/system/etc/permissions/gapps.xml")));
+            }
+        }
+
+        [Fact]
+        public void StockFirmwareDialogSaysWhenTheScriptCannotStart()
+        {
+            var sargo = Path.Combine(Environment.CurrentDirectory, "Resources", "stock_firmware", "sargo");
+            Directory.CreateDirectory(sargo);
+            File.WriteAllText(Path.Combine(sargo, "flash-all.bat"), "#!/bin/sh\n");
+            try
+            {
+                var dialog = UiThread.Run(() =>
+                {
+                    var form = new FrmFlashStockFirmware("89PX0ABCD1", DeviceCode.SARGO);
+                    form.Show();
+                    ((ComboBox)form.Controls.Find("cbbDeviceType", true).Single()).SelectedItem = "Pixel";
+                    return form;
+                });
+
+                UiThread.Post(() => ((Button)dialog.Controls.Find("btnAcceptFlash", true).Single()).PerformClick());
+
+                Form shown = null;
+                UiThread.WaitFor(() => (shown = UiThread.Run(() => Application.OpenForms.Cast<Form>().LastOrDefault())) != dialog, 20, () => "no window");
+                Assert.Equal("MessageBoxForm", shown.GetType().Name);
+                UiThread.Run(() => shown.Close());
+            }
+            finally
+            {
+                Directory.Delete(Path.Combine(Environment.CurrentDirectory, "Resources"), true);
             }
         }
 
