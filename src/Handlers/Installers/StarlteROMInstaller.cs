@@ -81,8 +81,11 @@ namespace ValdeTra.Handlers.Installers
             {
                 progress.Invoke(deviceId, "Installing GApps...");
                 Console.WriteLine("Installing GApps for: {0}", deviceId);
-                // Copied here too, as the ROM step that also copies it may not have run.
-                ADBService.CopyGappsFile(deviceId, gappsPath);
+                // The ROM step copies GApps with the ROM; without it the file is copied here.
+                if (!isInstallROM)
+                {
+                    ADBService.CopyGappsFile(deviceId, gappsPath);
+                }
                 ADBService.InstallGAppsFrom(deviceId, "/sdcard/files_require");
                 progress.Invoke(deviceId, "Install GApps finished!");
                 Thread.Sleep(300);
