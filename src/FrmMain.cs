@@ -161,8 +161,7 @@ namespace ValdeTra
 			this.fastboot_list = FastbootService.GetFastbootDevices();
 			// If no devices are found, the grid is cleared and the switch and APK buttons are
 			// disabled.
-			bool flag = this.device_list.Count > 0 || this.fastboot_list.Count > 0;
-			if (flag)
+			if (this.device_list.Count > 0 || this.fastboot_list.Count > 0)
 			{
                 this.UpdateList(this.device_list, this.fastboot_list);
 			}
@@ -272,15 +271,13 @@ namespace ValdeTra
 		private void btnFastbootAll_Click(object sender, EventArgs e)
         {
 			// Only adb devices can be switched to fastboot, so only device_list is checked.
-			bool flag = this.device_list != null && this.device_list.Any((DeviceInfo d) => d.Selected);
-			if (flag)
+			if (this.device_list != null && this.device_list.Any((DeviceInfo d) => d.Selected))
 			{
                 btnInstall.Enabled = false;
                 this.btnFastbootAll.Enabled = false;
 				foreach (DeviceInfo device in this.device_list)
 				{
-					bool selected = device.Selected;
-					if (selected)
+					if (device.Selected)
 					{
 						string manufacturerType = device.ManufacturerType;
 
@@ -311,8 +308,7 @@ namespace ValdeTra
 			new Thread(delegate ()
 				{
 					this.UpdateProgress(deviceId, "Switching to fastboot...", default(Color));
-					bool flag = ADBService.Fastboot(deviceId);
-					if (flag)
+					if (ADBService.Fastboot(deviceId))
 					{
 						this.UpdateProgress(deviceId, "fastboot", Color.Green);
 					}
@@ -331,8 +327,7 @@ namespace ValdeTra
 			new Thread(delegate ()
 				{
 					this.UpdateProgress(deviceId, "Switching to recovery...", default(Color));
-					bool flag = ADBService.RebootRecovery(deviceId, true);
-					if (flag)
+					if (ADBService.RebootRecovery(deviceId, true))
 					{
 						this.UpdateProgress(deviceId, "recovery", Color.Green);
 					}
@@ -397,16 +392,14 @@ namespace ValdeTra
 			Console.WriteLine(kernelPath);
 			if (File.Exists(kernelPath))
 			{
-				bool flag = this.device_list != null && this.device_list.Any((DeviceInfo d) => d.Selected);
-				if (flag)
+				if (this.device_list != null && this.device_list.Any((DeviceInfo d) => d.Selected))
 				{
 					this.btnLoad.Enabled = false;
 					this.btnInstall.Enabled = false;
 					this.btnFastbootAll.Enabled = false;
 					foreach (DeviceInfo device in this.device_list)
 					{
-						bool selected = device.Selected;
-						if (selected)
+						if (device.Selected)
 						{
 							Console.WriteLine("Installing Kernel for device: {0}", device.DeviceId);
 							this.StartInstallKernel(device.DeviceId);
@@ -459,8 +452,7 @@ namespace ValdeTra
                     btnFastbootAll.Enabled = false;
                     foreach (DeviceInfo device in fastboot_list)
                     {
-                        bool selected = device.Selected;
-                        if (selected)
+                        if (device.Selected)
                         {
                             Console.WriteLine("Installing ROM for device: {0}", device.DeviceId);
                             StartInstall(device.DeviceId, device.DeviceCode);
@@ -473,8 +465,7 @@ namespace ValdeTra
                     btnRecoveryAll.Enabled = false;
                     foreach (DeviceInfo device in device_list)
                     {
-                        bool selected = device.Selected;
-                        if (selected)
+                        if (device.Selected)
                         {
                             Console.WriteLine("Installing ROM for device: {0}", device.DeviceId);
                             StartInstall(device.DeviceId, device.DeviceCode);
@@ -487,8 +478,7 @@ namespace ValdeTra
                     btnFastbootAll.Enabled = false;
                     foreach (DeviceInfo device in fastboot_list)
                     {
-                        bool selected = device.Selected;
-                        if (selected)
+                        if (device.Selected)
                         {
                             Console.WriteLine("Installing ROM for device: {0}", device.DeviceId);
                             StartInstall(device.DeviceId, device.DeviceCode);
@@ -575,8 +565,7 @@ namespace ValdeTra
 		private void DeleteDevicePartitionAction(string deviceId)
 		{
 			this.UpdateProgress(deviceId, "Reboot to FastbootD...", default(Color));
-			bool flag = FastbootService.IsFastboot(deviceId);
-			if (flag)
+			if (FastbootService.IsFastboot(deviceId))
 			{
 				FastbootService.RebootFastbootD(deviceId);
 			}
@@ -612,11 +601,9 @@ namespace ValdeTra
 		{
 			this.BeginInvoke(new Action(delegate ()
 			{
-				foreach (object obj in this.dgvDevices.Rows)
+				foreach (DataGridViewRow row in this.dgvDevices.Rows)
 				{
-					DataGridViewRow row = (DataGridViewRow)obj;
-					bool flag = row.Cells["cl_Id"].Value.ToString().Equals(deviceId);
-					if (flag)
+					if (row.Cells["cl_Id"].Value.ToString().Equals(deviceId))
 					{
 						row.Cells["cl_Progress"].Value = message;
 						row.Cells["cl_Progress"].Style.ForeColor = forceColor;
@@ -634,11 +621,9 @@ namespace ValdeTra
 		{
 			this.BeginInvoke(new Action(delegate ()
 			{
-				foreach (object obj in this.dgvDevices.Rows)
+				foreach (DataGridViewRow row in this.dgvDevices.Rows)
 				{
-					DataGridViewRow row = (DataGridViewRow)obj;
-					bool flag = row.Cells["cl_Id"].Value.ToString().Equals(deviceId);
-					if (flag)
+					if (row.Cells["cl_Id"].Value.ToString().Equals(deviceId))
 					{
 						row.Cells[cellName].Value = value;
 						row.Cells[cellName].Style.ForeColor = forceColor;
@@ -650,16 +635,15 @@ namespace ValdeTra
 
 		private bool CheckEnviroment()
 		{
-			bool flag = Directory.Exists(Path.Combine(Application.StartupPath, "environment"));
 			bool result;
-			if (flag)
+			if (Directory.Exists(Path.Combine(Application.StartupPath, "environment")))
 			{
-				bool flag2 = File.Exists(Path.Combine(Application.StartupPath, "environment\\adb.exe")) && File.Exists(Path.Combine(Application.StartupPath, "environment\\AdbWinApi.dll")) && File.Exists(Path.Combine(Application.StartupPath, "environment\\AdbWinUsbApi.dll")) && File.Exists(Path.Combine(Application.StartupPath, "environment\\fastboot.exe"));
-                if (!flag2)
+				bool filesExist = File.Exists(Path.Combine(Application.StartupPath, "environment\\adb.exe")) && File.Exists(Path.Combine(Application.StartupPath, "environment\\AdbWinApi.dll")) && File.Exists(Path.Combine(Application.StartupPath, "environment\\AdbWinUsbApi.dll")) && File.Exists(Path.Combine(Application.StartupPath, "environment\\fastboot.exe"));
+                if (!filesExist)
 				{
 					MessageBox.Show("Kiểm tra các file:\n1) adb.exe\n2) fastboot.exe\n3) AdbWinApi.dll\n4) AdbWinUsbApi.dll\nTại thư mục: environment", "Thiếu data", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				}
-				result = flag2;
+				result = filesExist;
 			}
 			else
 			{
@@ -671,16 +655,15 @@ namespace ValdeTra
 
 		private bool CheckGAppsFile()
 		{
-            bool flag = Directory.Exists(Path.Combine(Application.StartupPath, "gapps"));
 			bool result;
-			if (flag)
+			if (Directory.Exists(Path.Combine(Application.StartupPath, "gapps")))
 			{
-				bool flag2 = File.Exists(Path.Combine(Application.StartupPath, "gapps\\SydaRio_Gapps_Pico.zip"));
-                if (!flag2)
+				bool fileExists = File.Exists(Path.Combine(Application.StartupPath, "gapps\\SydaRio_Gapps_Pico.zip"));
+                if (!fileExists)
 				{
 					MessageBox.Show("Kiểm tra file:SydaRio_Gapps_Pico.zip tại thư mục: gapps", "Thiếu data", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				}
-				result = flag2;
+				result = fileExists;
 			}
 			else
 			{
@@ -692,16 +675,15 @@ namespace ValdeTra
 
 		private bool CheckWebviewFiles()
 		{
-			bool flag = Directory.Exists(Path.Combine(Application.StartupPath, "resources"));
 			bool result;
-			if (flag)
+			if (Directory.Exists(Path.Combine(Application.StartupPath, "resources")))
 			{
-				bool flag2 = File.Exists(Path.Combine(Application.StartupPath, webviewPath));
-				if (!flag2)
+				bool fileExists = File.Exists(Path.Combine(Application.StartupPath, webviewPath));
+				if (!fileExists)
 				{
 					MessageBox.Show("Kiểm tra các file:\n1) Webview.apk\n2) key.pk8\n3) key.pem", "Thiếu data", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				}
-				result = flag2;
+				result = fileExists;
 			}
 			else
 			{
@@ -714,20 +696,19 @@ namespace ValdeTra
 		private bool CheckAPKFile()
 		{
 			string appDir = Path.Combine(Application.StartupPath, "apps");
-			bool flag = Directory.Exists(appDir);
-			bool flag2 = false;
-			if (flag)
+			bool hasApks = false;
+			if (Directory.Exists(appDir))
 			{
 				// apk_list is filled here and read by every StartInstallApps thread. Calling this
 				// again replaces the list for any later run.
 				this.apk_list = Directory.GetFiles(appDir, "*.apk").ToList<string>();
-				flag2 = this.apk_list.Count > 0;
+				hasApks = this.apk_list.Count > 0;
 			}
-			if (!flag2)
+			if (!hasApks)
 			{
 				MessageBox.Show("Không có APK để cài đặt", "Thiếu data", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 			}
-			return flag2;
+			return hasApks;
 		}
 
 		private void FrmMain_FormClosing(object sender, FormClosingEventArgs e)
@@ -739,17 +720,14 @@ namespace ValdeTra
 		{
             if (this.CheckAPKFile())
             {
-                bool flag = device_list != null && device_list.Any((DeviceInfo d) => d.Selected);
-                bool flag2 = flag;
-                if (flag2)
+                if (device_list != null && device_list.Any((DeviceInfo d) => d.Selected))
                 {
                     this.btnLoad.Enabled = false;
                     this.btnInstall.Enabled = false;
                     this.btnFastbootAll.Enabled = false;
                     foreach (DeviceInfo device in device_list)
                     {
-                        bool selected = device.Selected;
-                        if (selected)
+                        if (device.Selected)
                         {
                             Console.WriteLine("Installing apk for device: {0}", device.DeviceId);
                             this.StartInstallApps(device.DeviceId);
@@ -821,13 +799,11 @@ namespace ValdeTra
 		/// </summary>
 		private void checkBoxInstallGapps_CheckedChanged(object sender, EventArgs e)
 		{
-			bool flag = this.checkBoxInstallGapps.CheckState == CheckState.Unchecked && !this.checkBoxInstallROM.Checked && !this.checkBoxInstallKernel.Checked;
-			if (flag)
+			if (this.checkBoxInstallGapps.CheckState == CheckState.Unchecked && !this.checkBoxInstallROM.Checked && !this.checkBoxInstallKernel.Checked)
 			{
 				this.checkBoxInstallROM.Checked = true;
 			}
-			bool flag2 = this.checkBoxInstallGapps.CheckState == CheckState.Checked;
-			if (flag2)
+			if (this.checkBoxInstallGapps.CheckState == CheckState.Checked)
 			{
 				this.buttonPickGapps.Enabled = true;
                 this.labelGappFilename.Text = "GAPPS filename";
@@ -846,13 +822,11 @@ namespace ValdeTra
 		private void checkBoxInstallROM_CheckedChanged(object sender, EventArgs e)
 		{
 			// Unchecking ROM while the other two are off checks GApps again.
-			bool flag = this.checkBoxInstallROM.CheckState == CheckState.Unchecked && !this.checkBoxInstallGapps.Checked && !this.checkBoxInstallKernel.Checked;
-			if (flag)
+			if (this.checkBoxInstallROM.CheckState == CheckState.Unchecked && !this.checkBoxInstallGapps.Checked && !this.checkBoxInstallKernel.Checked)
 			{
 				this.checkBoxInstallGapps.Checked = true;
 			}
-			bool flag2 = this.checkBoxInstallROM.CheckState == CheckState.Checked;
-			if (flag2)
+			if (this.checkBoxInstallROM.CheckState == CheckState.Checked)
 			{
 				this.buttonPickROM.Enabled = true;
 				this.labelROMfilename.Text = "ROM filename";
@@ -870,13 +844,11 @@ namespace ValdeTra
 		{
 			// Unchecking the kernel while ROM and GApps are off checks the kernel box itself
 			// again, so the box cannot be cleared.
-			bool flag = this.checkBoxInstallKernel.CheckState == CheckState.Unchecked && !this.checkBoxInstallROM.Checked && !this.checkBoxInstallGapps.Checked;
-			if (flag)
+			if (this.checkBoxInstallKernel.CheckState == CheckState.Unchecked && !this.checkBoxInstallROM.Checked && !this.checkBoxInstallGapps.Checked)
 			{
 				this.checkBoxInstallKernel.Checked = true;
 			}
-			bool flag2 = this.checkBoxInstallKernel.CheckState == CheckState.Checked;
-			if (flag2)
+			if (this.checkBoxInstallKernel.CheckState == CheckState.Checked)
 			{
 				this.buttonPickKernel.Enabled = true;
 				this.labelKernelFilename.Text = "Kernel filename";
@@ -892,11 +864,9 @@ namespace ValdeTra
 		private void buttonPickWebview_Click(object sender, EventArgs e)
 		{
 			this.openFileDialog.Title = "Pick a Webview.apk";
-			bool flag = this.openFileDialog.ShowDialog() == DialogResult.OK;
-			if (flag)
+			if (this.openFileDialog.ShowDialog() == DialogResult.OK)
 			{
-				bool flag2 = !Path.GetExtension(this.openFileDialog.FileName).ToLower().Equals(".apk");
-				if (flag2)
+				if (!Path.GetExtension(this.openFileDialog.FileName).ToLower().Equals(".apk"))
 				{
 					MessageBox.Show("File format not correct. Should be APK");
 				}
@@ -911,11 +881,9 @@ namespace ValdeTra
 		private void buttonPickPk8_Click(object sender, EventArgs e)
 		{
 			this.openFileDialog.Title = "Pick a PrivateKey.pk8";
-			bool flag = this.openFileDialog.ShowDialog() == DialogResult.OK;
-			if (flag)
+			if (this.openFileDialog.ShowDialog() == DialogResult.OK)
 			{
-				bool flag2 = !Path.GetExtension(this.openFileDialog.FileName).ToLower().Equals(".pk8");
-				if (flag2)
+				if (!Path.GetExtension(this.openFileDialog.FileName).ToLower().Equals(".pk8"))
 				{
 					MessageBox.Show("File format not correct. Should be .PK8");
 				}
@@ -930,11 +898,9 @@ namespace ValdeTra
 		private void buttonPickPem_Click(object sender, EventArgs e)
 		{
 			this.openFileDialog.Title = "Pick a Publickey.pem";
-			bool flag = this.openFileDialog.ShowDialog() == DialogResult.OK;
-			if (flag)
+			if (this.openFileDialog.ShowDialog() == DialogResult.OK)
 			{
-				bool flag2 = !Path.GetExtension(this.openFileDialog.FileName).ToLower().Equals(".pem");
-				if (flag2)
+				if (!Path.GetExtension(this.openFileDialog.FileName).ToLower().Equals(".pem"))
 				{
 					MessageBox.Show("File format not correct. Should be .PEM");
 				}
@@ -951,11 +917,9 @@ namespace ValdeTra
 			this.openFileDialog.Title = "Pick a ROM.zip";
 			this.openFileDialog.DefaultExt = ".zip";
 			this.openFileDialog.Filter = this.openFileDialog.Filter = FileDialogExtensionTypes.JoinExtensions("ZIP files (*.zip)|*.zip", "All files (*.*)|*.*");
-            bool flag = this.openFileDialog.ShowDialog() == DialogResult.OK;
-			if (flag)
+			if (this.openFileDialog.ShowDialog() == DialogResult.OK)
 			{
-				bool flag2 = !Path.GetExtension(this.openFileDialog.FileName).ToLower().Equals(".zip");
-				if (flag2)
+				if (!Path.GetExtension(this.openFileDialog.FileName).ToLower().Equals(".zip"))
 				{
 					MessageBox.Show("File format not correct. Should be .ZIP");
 				}
@@ -965,8 +929,7 @@ namespace ValdeTra
 					// Names longer than 16 characters are cut to 13 characters plus "...", which
 					// makes 16 characters. The full name goes into a tooltip. A 20-character name
 					// shows as 13 + "...".
-					bool flag3 = filename.Length > 16;
-					if (flag3)
+					if (filename.Length > 16)
 					{
 						ToolTipHelper.GenerateToolTip(ToolTipIcon.Info, true, true).SetToolTip(this.labelROMfilename, filename);
 						this.labelROMfilename.Text = filename.Substring(0, 13) + "...";
@@ -985,19 +948,16 @@ namespace ValdeTra
 			this.openFileDialog.Title = "Pick a Gapps.zip";
 			this.openFileDialog.DefaultExt = ".zip";
 			this.openFileDialog.Filter = FileDialogExtensionTypes.JoinExtensions("ZIP files (*.zip)|*.zip", "All files (*.*)|*.*");
-			bool flag = this.openFileDialog.ShowDialog() == DialogResult.OK;
-			if (flag)
+			if (this.openFileDialog.ShowDialog() == DialogResult.OK)
 			{
-				bool flag2 = !Path.GetExtension(this.openFileDialog.FileName).ToLower().Equals(".zip");
-				if (flag2)
+				if (!Path.GetExtension(this.openFileDialog.FileName).ToLower().Equals(".zip"))
 				{
 					MessageBox.Show("File format not correct. Should be .ZIP");
 				}
 				else
 				{
 					string filename = Path.GetFileName(this.openFileDialog.FileName);
-					bool flag3 = filename.Length > 16;
-					if (flag3)
+					if (filename.Length > 16)
 					{
 						ToolTipHelper.GenerateToolTip(ToolTipIcon.Info, true, true).SetToolTip(this.labelGappFilename, filename);
 						this.labelGappFilename.Text = filename.Substring(0, 13) + "...";
@@ -1014,8 +974,7 @@ namespace ValdeTra
 		private void dgvDevices_CellMouseDown(object sender, DataGridViewCellMouseEventArgs e)
 		{
             
-			bool flag = e.RowIndex >= 0;
-			if (flag)
+			if (e.RowIndex >= 0)
 			{
 				
 				// Every click on a data row flips its check box, whatever column was clicked.
@@ -1024,8 +983,7 @@ namespace ValdeTra
 				this.dgvDevices.Rows[e.RowIndex].Cells["cl_Checked"].Value = actionValue;
 				// The row's id is looked up in fastboot_list first and then in device_list. A
 				// device id must appear in one of them, or FirstOrDefault returns null.
-				bool flag2 = this.fastboot_list.Any((DeviceInfo d) => d.DeviceId.Equals(this.dgvDevices.Rows[e.RowIndex].Cells["cl_Id"].Value));
-				if (flag2)
+				if (this.fastboot_list.Any((DeviceInfo d) => d.DeviceId.Equals(this.dgvDevices.Rows[e.RowIndex].Cells["cl_Id"].Value)))
 				{
 					this.fastboot_list.Where((DeviceInfo t) => t.DeviceId.Equals(this.dgvDevices.Rows[e.RowIndex].Cells["cl_Id"].Value)).FirstOrDefault<DeviceInfo>().Selected = actionValue;
 				}
@@ -1043,8 +1001,7 @@ namespace ValdeTra
 				select t).ToList<DeviceInfo>();
 				// Install is enabled when any fastboot device is selected. The adb block below may
 				// override this.
-				bool flag3 = fastboots.Count > 0;
-				if (flag3)
+				if (fastboots.Count > 0)
 				{
 					this.btnInstall.Enabled = true;
 				}
@@ -1052,8 +1009,7 @@ namespace ValdeTra
 				{
 					this.btnInstall.Enabled = false;
 				}
-				bool flag4 = devices.Count > 0;
-				if (flag4)
+				if (devices.Count > 0)
 				{
 					// When adb devices are selected, the STARLTE check runs last. Its result wins
 					// for btnInstall, btnFastbootAll, btnInstallAPK and
@@ -1065,8 +1021,7 @@ namespace ValdeTra
 					List<DeviceInfo> gathers = (from t in devices
 					where t.DeviceCode == DeviceCode.STARLTE
 					select t).ToList<DeviceInfo>();
-					bool flag5 = t3dists.Count > 0;
-					if (flag5)
+					if (t3dists.Count > 0)
 					{
 						this.btnFastbootAll.Enabled = true;
                         this.btnInstallAPK.Enabled = true;
@@ -1078,8 +1033,7 @@ namespace ValdeTra
                         this.btnInstallAPK.Enabled = false;
                         this.buttonManualInstallWebview.Enabled = false;
                     }
-					bool flag6 = gathers.Count > 0;
-					if (flag6)
+					if (gathers.Count > 0)
 					{
 						this.btnInstall.Enabled = true;
 						this.btnFastbootAll.Enabled = false;
@@ -1114,9 +1068,8 @@ namespace ValdeTra
 				// true when at least one device is unselected, so the click selects everything. It
 				// is false only when everything is already selected, so the click clears all.
 				bool actionValue = !this.fastboot_list.All((DeviceInfo d) => d.Selected) || !this.device_list.All((DeviceInfo d) => d.Selected);
-				foreach (object obj in this.dgvDevices.Rows)
+				foreach (DataGridViewRow gv in this.dgvDevices.Rows)
 				{
-					DataGridViewRow gv = (DataGridViewRow)obj;
 					gv.Cells["cl_Checked"].Value = actionValue;
 				}
 				// Select changes the same DeviceInfo objects in place. ToList only builds a new
@@ -1164,12 +1117,10 @@ namespace ValdeTra
 
 		private void buttonManualInstallWebview_Click(object sender, EventArgs e)
 		{
-			bool flag = this.CheckWebviewFiles();
-			if (flag)
+			if (this.CheckWebviewFiles())
 			{
 				
-				bool flag2 = this.device_list != null && this.device_list.Any((DeviceInfo d) => d.Selected);
-				if (flag2)
+				if (this.device_list != null && this.device_list.Any((DeviceInfo d) => d.Selected))
 				{
                     this.btnLoad.Enabled = false;
                     this.btnInstall.Enabled = false;
@@ -1182,8 +1133,7 @@ namespace ValdeTra
 					{
 						// Only devices with adb status "device" that are not already busy are
 						// started. This stops a second webview install on the same phone.
-						bool flag3 = device.Status.Equals("device") && !device.InProgress;
-						if (flag3)
+						if (device.Status.Equals("device") && !device.InProgress)
 						{
 							Console.WriteLine("Installing Webview for device: {0}", device.DeviceId);
 							new Thread(delegate ()
@@ -1233,15 +1183,13 @@ namespace ValdeTra
 
         private void btnRecoveryAll_Click(object sender, EventArgs e)
         {
-            bool flag = this.device_list != null && this.device_list.Any((DeviceInfo d) => d.Selected);
-            if (flag)
+            if (this.device_list != null && this.device_list.Any((DeviceInfo d) => d.Selected))
             {
                 this.btnInstall.Enabled = false;
                 this.btnRecoveryAll.Enabled = false;
                 foreach (DeviceInfo device in this.device_list)
                 {
-                    bool selected = device.Selected;
-                    if (selected)
+                    if (device.Selected)
                     {
                         this.StartRecovery(device.DeviceId);
                         Thread.Sleep(100);
@@ -1294,19 +1242,19 @@ namespace ValdeTra
             Directory.CreateDirectory(Path.GetDirectoryName(romPath));
             Directory.CreateDirectory(Path.GetDirectoryName(twrpPath));
 
-            bool flag = File.Exists(gappPath) && File.Exists(romPath);
+            bool filesExist = File.Exists(gappPath) && File.Exists(romPath);
             // STARLTE needs no TWRP zip. Every other code needs one.
             if (deviceCode != DeviceCode.STARLTE)
             {
-                flag = flag && File.Exists(twrpPath);
+                filesExist = filesExist && File.Exists(twrpPath);
             }
 
-            if (!flag)
+            if (!filesExist)
             {
                 MessageBox.Show($"Kiểm tra các file:\n1) Gapp\\SydaRio_Gapps_Pico_A{androidVersion}.zip\n2) ROM\\{deviceCodeText}\\SydaRio_ROM_{deviceCodeText}_A{androidVersion}.zip\n3) TWRP\\{deviceCodeText}\\TWRP_{deviceCodeText}.zip\nTại thư mục: files_require", "Thiếu data", MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
 
-            return flag;
+            return filesExist;
         }
 
         private bool CheckRequireInputFile() {
@@ -1495,11 +1443,9 @@ namespace ValdeTra
         private void buttonPickKernel_Click(object sender, EventArgs e)
         {
             this.openFileDialog.Title = "Pick a kernel file .img";
-            bool flag = this.openFileDialog.ShowDialog() == DialogResult.OK;
-            if (flag)
+            if (this.openFileDialog.ShowDialog() == DialogResult.OK)
             {
-                bool flag2 = !Path.GetExtension(this.openFileDialog.FileName).ToLower().Equals(".img");
-                if (flag2)
+                if (!Path.GetExtension(this.openFileDialog.FileName).ToLower().Equals(".img"))
                 {
                     MessageBox.Show("File format not correct. Should be .img");
                     return;
@@ -1615,19 +1561,16 @@ namespace ValdeTra
 			this.openFileDialog.Title = "Pick a TWRP.img";
 			this.openFileDialog.DefaultExt = ".img";
 			this.openFileDialog.Filter = FileDialogExtensionTypes.JoinExtensions("IMG files (*.img)|*img", "All files (*.*)|*.*");
-			bool flag = this.openFileDialog.ShowDialog() == DialogResult.OK;
-			if (flag)
+			if (this.openFileDialog.ShowDialog() == DialogResult.OK)
 			{
-				bool flag2 = !Path.GetExtension(this.openFileDialog.FileName).ToLower().Equals(".img");
-				if (flag2)
+				if (!Path.GetExtension(this.openFileDialog.FileName).ToLower().Equals(".img"))
 				{
 					MessageBox.Show("File format not correct. Should be .IMG");
 				}
 				else
 				{
 					string filename = Path.GetFileName(this.openFileDialog.FileName);
-					bool flag3 = filename.Length > 16;
-					if (flag3)
+					if (filename.Length > 16)
 					{
 						ToolTipHelper.GenerateToolTip(ToolTipIcon.Info, true, true).SetToolTip(this.lblPickTwrp, filename);
 						this.lblPickTwrp.Text = filename.Substring(0, 13) + "...";
