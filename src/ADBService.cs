@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Security;
 using System.Threading;
+using ValdeTra.Enums;
 
 
 namespace ValdeTra
@@ -149,18 +150,18 @@ namespace ValdeTra
                        x.DeviceId.Substring(0, x.DeviceId.IndexOf("fastboot")) : x.DeviceId;
                 if (x.DeviceId.Length == 16)
                 {
-                    x.ManufacturerType = "Samsung";
+                    x.ManufacturerType = ManufacturerTypes.Samsung;
                     x.DeviceCode = DeviceCode.STARLTE;
                     return x;
                 }
                 if (x.DeviceId.Length == 12)
                 {
-                    x.ManufacturerType = "Xiaomi";
+                    x.ManufacturerType = ManufacturerTypes.Xiaomi;
                     x.DeviceCode = DeviceCode.TISSOT;
                 }
                 else
                 {
-                    x.ManufacturerType = "Pixel";
+                    x.ManufacturerType = ManufacturerTypes.Pixel;
                     x.DeviceCode = DeviceCode.SARGO;
                 }
                 return x;

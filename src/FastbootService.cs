@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using ValdeTra.Enums;
 
 namespace ValdeTra
 {
@@ -191,19 +192,19 @@ namespace ValdeTra
                 if(x.DeviceId.Length == 16)
                 {
                     x.DeviceCode = DeviceCode.STARLTE;
-                    x.ManufacturerType = "Samsung";
+                    x.ManufacturerType = ManufacturerTypes.Samsung;
                     return x;
                 }
                 else if(x.DeviceId.Length == 12)
                 {
-                    x.ManufacturerType = "Xiaomi";
+                    x.ManufacturerType = ManufacturerTypes.Xiaomi;
                     x.DeviceCode = DeviceCode.TISSOT;
                     return x;
                 }
                 else
                 {
                     x.DeviceCode = DeviceCode.SARGO;
-                    x.ManufacturerType = "Pixel";
+                    x.ManufacturerType = ManufacturerTypes.Pixel;
                     return x;
                 }
             }).ToList();

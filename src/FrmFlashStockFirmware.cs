@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using System.Windows.Forms;
+using ValdeTra.Enums;
 
 namespace ValdeTra
 {
@@ -25,8 +26,8 @@ namespace ValdeTra
             {
                 switch(cbbDeviceType.SelectedItem as string)
                 {
-                    case "Pixel":
-                    case "Xiaomi":
+                    case ManufacturerTypes.Pixel:
+                    case ManufacturerTypes.Xiaomi:
                         {
                             FlashStockFirmware(_deviceId, _deviceCode);
                         }

@@ -283,7 +283,7 @@ namespace ValdeTra
 
                         // Only devices whose manufacturer is "Xiaomi" or "Pixel" are switched.
                         // Other selected devices are skipped without a message.
-                        if (manufacturerType == "Xiaomi" || manufacturerType == "Pixel")
+                        if (manufacturerType == ManufacturerTypes.Xiaomi || manufacturerType == ManufacturerTypes.Pixel)
                         {
                             try
                             {
@@ -915,11 +915,11 @@ namespace ValdeTra
 		private void buttonPickROM_Click(object sender, EventArgs e)
 		{
 			this.openFileDialog.Title = "Pick a ROM.zip";
-			this.openFileDialog.DefaultExt = ".zip";
-			this.openFileDialog.Filter = this.openFileDialog.Filter = FileDialogExtensionTypes.JoinExtensions("ZIP files (*.zip)|*.zip", "All files (*.*)|*.*");
+			this.openFileDialog.DefaultExt = FileExtensionTypes.ZIP;
+			this.openFileDialog.Filter = FileDialogExtensionTypes.JoinExtensions(FileDialogExtensionTypes.ZIP, FileDialogExtensionTypes.DEFAULT);
 			if (this.openFileDialog.ShowDialog() == DialogResult.OK)
 			{
-				if (!Path.GetExtension(this.openFileDialog.FileName).ToLower().Equals(".zip"))
+				if (!Path.GetExtension(this.openFileDialog.FileName).ToLower().Equals(FileExtensionTypes.ZIP))
 				{
 					MessageBox.Show("File format not correct. Should be .ZIP");
 				}
@@ -946,11 +946,11 @@ namespace ValdeTra
 		private void buttonPickGapps_Click(object sender, EventArgs e)
 		{
 			this.openFileDialog.Title = "Pick a Gapps.zip";
-			this.openFileDialog.DefaultExt = ".zip";
-			this.openFileDialog.Filter = FileDialogExtensionTypes.JoinExtensions("ZIP files (*.zip)|*.zip", "All files (*.*)|*.*");
+			this.openFileDialog.DefaultExt = FileExtensionTypes.ZIP;
+			this.openFileDialog.Filter = FileDialogExtensionTypes.JoinExtensions(FileDialogExtensionTypes.ZIP, FileDialogExtensionTypes.DEFAULT);
 			if (this.openFileDialog.ShowDialog() == DialogResult.OK)
 			{
-				if (!Path.GetExtension(this.openFileDialog.FileName).ToLower().Equals(".zip"))
+				if (!Path.GetExtension(this.openFileDialog.FileName).ToLower().Equals(FileExtensionTypes.ZIP))
 				{
 					MessageBox.Show("File format not correct. Should be .ZIP");
 				}
@@ -1445,7 +1445,7 @@ namespace ValdeTra
             this.openFileDialog.Title = "Pick a kernel file .img";
             if (this.openFileDialog.ShowDialog() == DialogResult.OK)
             {
-                if (!Path.GetExtension(this.openFileDialog.FileName).ToLower().Equals(".img"))
+                if (!Path.GetExtension(this.openFileDialog.FileName).ToLower().Equals(FileExtensionTypes.IMG))
                 {
                     MessageBox.Show("File format not correct. Should be .img");
                     return;
@@ -1559,11 +1559,11 @@ namespace ValdeTra
 		private void btnPickTwrp_Click(object sender, EventArgs e)
 		{
 			this.openFileDialog.Title = "Pick a TWRP.img";
-			this.openFileDialog.DefaultExt = ".img";
-			this.openFileDialog.Filter = FileDialogExtensionTypes.JoinExtensions("IMG files (*.img)|*img", "All files (*.*)|*.*");
+			this.openFileDialog.DefaultExt = FileExtensionTypes.IMG;
+			this.openFileDialog.Filter = FileDialogExtensionTypes.JoinExtensions(FileDialogExtensionTypes.IMG, FileDialogExtensionTypes.DEFAULT);
 			if (this.openFileDialog.ShowDialog() == DialogResult.OK)
 			{
-				if (!Path.GetExtension(this.openFileDialog.FileName).ToLower().Equals(".img"))
+				if (!Path.GetExtension(this.openFileDialog.FileName).ToLower().Equals(FileExtensionTypes.IMG))
 				{
 					MessageBox.Show("File format not correct. Should be .IMG");
 				}
