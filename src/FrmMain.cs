@@ -1015,13 +1015,13 @@ namespace ValdeTra
 					// for btnInstall, btnFastbootAll, btnInstallAPK and
 					// buttonManualInstallWebview. The TISSOT branch only decides btnRecoveryAll's
 					// companions when no STARLTE device is selected.
-					List<DeviceInfo> t3dists = (from t in devices
+					List<DeviceInfo> tissotDevices = (from t in devices
 					where t.DeviceCode == DeviceCode.TISSOT
 					select t).ToList<DeviceInfo>();
-					List<DeviceInfo> gathers = (from t in devices
+					List<DeviceInfo> starlteDevices = (from t in devices
 					where t.DeviceCode == DeviceCode.STARLTE
 					select t).ToList<DeviceInfo>();
-					if (t3dists.Count > 0)
+					if (tissotDevices.Count > 0)
 					{
 						this.btnFastbootAll.Enabled = true;
                         this.btnInstallAPK.Enabled = true;
@@ -1033,7 +1033,7 @@ namespace ValdeTra
                         this.btnInstallAPK.Enabled = false;
                         this.buttonManualInstallWebview.Enabled = false;
                     }
-					if (gathers.Count > 0)
+					if (starlteDevices.Count > 0)
 					{
 						this.btnInstall.Enabled = true;
 						this.btnFastbootAll.Enabled = false;
@@ -1281,12 +1281,12 @@ namespace ValdeTra
 
             // The '+' applies only to the 'e', and '-' may appear zero or more times. So
             // "lineage-20", "Lineage20" and "lineageee--20" all match.
-            var greg = new Regex("[lL]ineage+[-]*20");
+            var lineage20Regex = new Regex("[lL]ineage+[-]*20");
 
             string romFilename = Path.GetFileNameWithoutExtension(this.romPath);
             // The flag is only ever set here. It stays true for the rest of the session once a
             // matching ROM has been picked.
-            if (romFilename.Contains("lineage-20") || greg.IsMatch(romFilename))
+            if (romFilename.Contains("lineage-20") || lineage20Regex.IsMatch(romFilename))
                 this.IsInstallRom13Flag = true;
 
             return true;
