@@ -294,9 +294,9 @@ namespace ValdeTra
             DeleteApkFiles(deviceId);
             string commandLine = $"push \"{folderPath}\" //data/local/tmp/apps";
             // root and remount must precede the push into /data/local/tmp/apps.
-            var shell = runCMD($"root", deviceId);
-            shell = runCMD($"remount", deviceId);
-            shell = runCMD(commandLine, deviceId);
+            runCMD($"root", deviceId);
+            runCMD($"remount", deviceId);
+            runCMD(commandLine, deviceId);
             Thread.Sleep(1000);
             return true;
         }
@@ -433,7 +433,7 @@ namespace ValdeTra
         public static bool RebootRecovery(string deviceId, bool isWaiting = true)
         {
             string commandLine = "reboot recovery";
-            var shell = runCMD(commandLine, deviceId);
+            runCMD(commandLine, deviceId);
             Thread.Sleep(1000);
             if (isWaiting)
             {
@@ -467,38 +467,38 @@ namespace ValdeTra
             runCMD("reboot", deviceId);
             return true;
         }
-        public static void pullOrPushFile(FileTransferAction action, string sourcePath, string destinationPath, string deviceIP)
+        public static void pullOrPushFile(FileTransferAction action, string sourcePath, string destinationPath, string deviceId)
         {
             // The enum name lowercased gives the adb verb, "push" or "pull".
             var actionName = Enum.GetName(typeof(FileTransferAction), action).ToLower();
-            runCMD($"{actionName} \"{sourcePath}\" \"{destinationPath}\"", deviceIP);
+            runCMD($"{actionName} \"{sourcePath}\" \"{destinationPath}\"", deviceId);
         }
-        public static void shellStringReplace(string filePath, string oldStr, string newStr, string deviceIP)
+        public static void shellStringReplace(string filePath, string oldStr, string newStr, string deviceId)
         {
             // Values go straight into a sed expression, so a slash in oldStr or newStr ends the
             // pattern early.
-            runCMD($"shell \"sed -i 's/{oldStr}/{newStr}/g' {filePath}\"", deviceIP);
+            runCMD($"shell \"sed -i 's/{oldStr}/{newStr}/g' {filePath}\"", deviceId);
         }
         public static void setPermission(string permission, string devicePath, string deviceId)
         {
             runCMD($"shell \"chmod {permission} {devicePath}\"", deviceId);
         }
-        public static void setOwnerFile(string UID, string groupID, string path, string deviceIP)
+        public static void setOwnerFile(string UID, string groupID, string path, string deviceId)
         {
-            runCMD($"shell \"chown -R {UID}:{groupID} {path}\"", deviceIP);
+            runCMD($"shell \"chown -R {UID}:{groupID} {path}\"", deviceId);
         }
         public static void connectWifiSSID(string ssid, string password, string deviceId, Object lockThread)
         {
             // root and remount are needed before the Wi-Fi store under /data/misc/wifi can be
             // replaced.
-            var shell = runCMD("root", deviceId);
+            runCMD("root", deviceId);
             Thread.Sleep(500);
-            shell = runCMD("remount", deviceId);
+            runCMD("remount", deviceId);
             Thread.Sleep(500);
             string path = "//data/misc/wifi/WifiConfigStore.xml";
             // Removes the store and any backup files next to it so the pushed file is the only
             // config.
-            shell = runCMD($"shell \"rm -rf {path}*\"", deviceId);
+            runCMD($"shell \"rm -rf {path}*\"", deviceId);
             string configFile = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             try
             {
@@ -593,25 +593,25 @@ namespace ValdeTra
 
         public static void StartUpSettings(string deviceId)
         {
-            var shell = runCMD("root", deviceId);
+            runCMD("root", deviceId);
             Thread.Sleep(500);
-            shell = runCMD("remount", deviceId);
+            runCMD("remount", deviceId);
             Thread.Sleep(500);
-            shell = runCMD("shell locksettings set-disabled true", deviceId);
+            runCMD("shell locksettings set-disabled true", deviceId);
         }
 
         public static void restartZygoteService(string deviceId)
         {
-            var shell = runCMD("root", deviceId);
-            shell = runCMD("shell setprop ctl.restart zygote", deviceId);
+            runCMD("root", deviceId);
+            runCMD("shell setprop ctl.restart zygote", deviceId);
         }
 
-        public static void setBrightness(decimal value, string deviceIP)
+        public static void setBrightness(decimal value, string deviceId)
         {
             // Maps a 0 to 100 value onto 0 to 255; for example 50 gives 127.5, rounded to 128 by
             // Convert.ToInt32.
             int brightness = Convert.ToInt32(((float)value) * 2.55);
-            runCMD($"shell \"echo {brightness} > /sys/class/leds/lcd-backlight/brightness\"", deviceIP);
+            runCMD($"shell \"echo {brightness} > /sys/class/leds/lcd-backlight/brightness\"", deviceId);
         }
         
         public static void webviewSigner(string publicKey, string privateKey, string webviewPath)

@@ -65,8 +65,8 @@ namespace ValdeTra
             Process p = new Process();
             p.StartInfo.CreateNoWindow = true;
             // With UseShellExecute true, output cannot be redirected. Setting
-            // RedirectStandardOutput to true on the line below would make Start throw, so line 370
-            // resets it to false.
+            // RedirectStandardOutput to true on the line below would make Start throw, so it is
+            // reset to false further down.
             p.StartInfo.UseShellExecute = true;
             p.StartInfo.RedirectStandardOutput = true;
             p.StartInfo.FileName = flashFile;
@@ -78,7 +78,6 @@ namespace ValdeTra
             p.StartInfo.RedirectStandardInput = false;
             p.StartInfo.RedirectStandardOutput = false;
             p.StartInfo.RedirectStandardError = false;
-            string strOutput = string.Empty;
             try
             {
                 p.Start();

@@ -601,7 +601,7 @@ namespace ValdeTra.Helpers
                 // the handle is disposed at once so later appends can open it.
                 if (File.Exists(_pathLogFileFlashStock))
                 {
-                    File.Create(_baseFlashLogDirPath + "\\logs_" + deviceId + "_sargo_stock_firmware.txt").Dispose();
+                    File.Create(_pathLogFileFlashStock).Dispose();
                 }
                 else
                 {
@@ -779,7 +779,7 @@ namespace ValdeTra.Helpers
                 // entries are discarded.
                 if (File.Exists(_pathLogFileFlashStock))
                 {
-                    File.Create(_baseFlashLogDirPath + "\\logs_" + deviceId + "_tissot_stock_firmware.txt").Dispose();
+                    File.Create(_pathLogFileFlashStock).Dispose();
                 }
                 else
                 {
